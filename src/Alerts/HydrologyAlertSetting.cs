@@ -1,0 +1,9 @@
+using System;
+using Volo.Abp.Domain.Entities;
+
+namespace Zalvotia.Ics.Hydrology.Alerts
+{
+    public class HydrologyAlertSetting : Entity<Guid>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+using Volo.Abp.Domain.Repositories;
+
+namespace Zalvotia.Ics.Hydrology.Records
+{
+    public interface IHydrologyRecordRepository : IRepository<HydrologyRecord, Guid>
+    {
+    }
+}
