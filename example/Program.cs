@@ -35,7 +35,6 @@ public class HydrologyExampleModule : AbpModule
         Configure<AbpDbContextOptions>(options => options.Configure = (builder, connectionString) => builder.UseSqlite(connectionString));
     }
 
-    /// <summary>Creates the tables afresh on each start.</summary>
     public override async Task OnApplicationInitializationAsync(ApplicationInitializationContext context)
     {
         using var scope = context.ServiceProvider.CreateScope();

@@ -12,6 +12,7 @@ namespace Volo.Abp.Caching
     {
         Task<TCacheItem> GetAsync(TCacheKey key);
         Task SetAsync(TCacheKey key, TCacheItem value, DistributedCacheEntryOptions options);
+        Task RemoveAsync(TCacheKey key);
     }
 
     public interface IDistributedCache<TCacheItem> : IDistributedCache<TCacheItem, string> where TCacheItem : class
@@ -33,6 +34,8 @@ namespace Volo.Abp.Caching
         {
             return cache.SetAsync(NormalizeKey(key), JsonSerializer.SerializeToUtf8Bytes(value), options);
         }
+
+        public virtual Task RemoveAsync(TCacheKey key) => cache.RemoveAsync(NormalizeKey(key));
     }
 
     public class DistributedCache<TCacheItem>(IDistributedCache cache, ICurrentTenant currentTenant)

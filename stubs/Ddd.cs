@@ -19,11 +19,14 @@ namespace Volo.Abp.Domain.Entities.Events
     {
         public TEntity Entity { get; } = entity;
     }
+
+    public class EntityDeletedEventData<TEntity>(TEntity entity) : EntityChangedEventData<TEntity>(entity)
+    {
+    }
 }
 
 namespace Volo.Abp.EventBus
 {
-    /// <summary>Volo.Abp.Core registers a handler by convention, exposed as this interface since its name ends so.</summary>
     public interface ILocalEventHandler<in TEvent>
     {
         Task HandleEventAsync(TEvent eventData);

@@ -35,7 +35,6 @@ namespace Volo.Abp.EntityFrameworkCore
 
     public interface IDbContextProvider<TDbContext>
     {
-        /// <summary>The services of the scope that resolved this provider.</summary>
         IServiceProvider ServiceProvider { get; }
         Task<TDbContext> GetDbContextAsync();
     }
@@ -49,7 +48,6 @@ namespace Volo.Abp.EntityFrameworkCore
 
     public class AbpDbContextOptions
     {
-        /// <summary>Where the host picks the database provider for a connection string.</summary>
         public Action<DbContextOptionsBuilder, string> Configure { get; set; }
     }
 
@@ -92,14 +90,14 @@ namespace Volo.Abp.EntityFrameworkCore
         /// <summary>Runs the handlers of each changed entity after the writes, before the commit.</summary>
         public override async Task<int> SaveChangesAsync(bool acceptAllChangesOnSuccess, CancellationToken cancellationToken = default)
         {
-            var changed = ChangeTracker.Entries().Where(e => e.State is EntityState.Added or EntityState.Modified or EntityState.Deleted).Select(e => e.Entity).ToList();
+            var changed = ChangeTracker.Entries().Where(e => e.State is EntityState.Added or EntityState.Modified or EntityState.Deleted).Select(e => (e.Entity, e.State)).ToList();
             await using var transaction = Database.CurrentTransaction == null ? await Database.BeginTransactionAsync(cancellationToken) : null;
             var result = await base.SaveChangesAsync(acceptAllChangesOnSuccess, cancellationToken);
-            foreach (var entity in changed)
+            foreach (var (entity, state) in changed)
             {
                 var eventType = typeof(EntityChangedEventData<>).MakeGenericType(entity.GetType());
                 var handlerType = typeof(ILocalEventHandler<>).MakeGenericType(eventType);
-                var eventData = Activator.CreateInstance(eventType, entity);
+                var eventData = Activator.CreateInstance(state == EntityState.Deleted ? typeof(EntityDeletedEventData<>).MakeGenericType(entity.GetType()) : eventType, entity);
                 foreach (var handler in ServiceProvider.GetServices(handlerType))
                 {
                     await (Task)handlerType.GetMethod(nameof(ILocalEventHandler<object>.HandleEventAsync)).Invoke(handler, new[] { eventData });
@@ -122,7 +120,6 @@ namespace Volo.Abp.EntityFrameworkCore
         public Task<T[]> ToArrayAsync<T>(IQueryable<T> queryable) => queryable.ToArrayAsync();
     }
 
-    /// <summary>Also stands in for the caching module that it brings in ABP.</summary>
     public class AbpEntityFrameworkCoreModule : AbpModule
     {
         public override void ConfigureServices(ServiceConfigurationContext context)
@@ -194,7 +191,6 @@ namespace Microsoft.Extensions.DependencyInjection
 {
     public static class AbpEfCoreServiceCollectionExtensions
     {
-        /// <summary>Registers the context, and as each of its context interfaces, on its [ConnectionStringName].</summary>
         public static IServiceCollection AddAbpDbContext<TDbContext>(this IServiceCollection services, Action<AbpDbContextRegistrationOptions> optionsBuilder)
             where TDbContext : AbpDbContext<TDbContext>
         {

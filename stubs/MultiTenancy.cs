@@ -24,7 +24,6 @@ namespace Volo.Abp.MultiTenancy
 
         public Guid? Id => _id.Value;
 
-        /// <summary>Sets the tenant until the result is disposed, which restores the previous one.</summary>
         public IDisposable Change(Guid? id)
         {
             var previous = _id.Value;
@@ -47,7 +46,6 @@ namespace Volo.Abp.Data
         bool IsEnabled<TFilter>();
     }
 
-    /// <summary>Every filter is on until Disable turns it off for a using block.</summary>
     public class DataFilter : IDataFilter, ISingletonDependency
     {
         private readonly AsyncLocal<ImmutableHashSet<Type>> _disabled = new AsyncLocal<ImmutableHashSet<Type>>();

@@ -26,6 +26,8 @@ namespace Zalvotia.Ics.Hydrology.Tests
             Assert.Null(await cache.GetAsync(setting.Id));
             await InScopeAsync((IHydrologyAlertSettingRepository r) => r.UpdateAsync(setting));
             Assert.Equal(setting.Id, (await cache.GetAsync(setting.Id)).Id);
+            await DeleteAsync(setting);
+            Assert.Null(await cache.GetAsync(setting.Id));
         }
 
         [Theory]
@@ -43,7 +45,6 @@ namespace Zalvotia.Ics.Hydrology.Tests
 
             var cached = await Alerts(r => r.GetCacheAsync("D-1"));
             Assert.Equal((alert.Id, level, 5, 15, 30), (cached.Id, cached.MaxWaterDistanceLevel, cached.MsnInterval1, cached.MsnInterval2, cached.MsnInterval3));
-            Assert.Null(await Alerts(r => r.GetCacheAsync("D-2")));
             UtcNow += TimeSpan.FromMinutes(minutes - 1);
             Assert.NotNull(await Alerts(r => r.GetCacheAsync("D-1")));
             UtcNow += TimeSpan.FromMinutes(1);

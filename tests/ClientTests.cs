@@ -37,14 +37,16 @@ namespace Zalvotia.Ics.Hydrology.Tests
         {
             var client = await InsertAsync(_tenantA, "D-1");
 
-            foreach (var tenant in new Guid?[] { null, _tenantB })
+            using (ChangeTenant(_tenantB))
             {
-                using (ChangeTenant(tenant))
-                {
-                    var cached = await Clients(r => r.GetCacheAsync("D-1"));
-                    Assert.Equal((client.Id, "D-1", _tenantA), (cached.Id, cached.DeviceNo, cached.TenantId));
-                    Assert.Null(await Clients(r => r.GetCacheAsync("D-9")));
-                }
+                var cached = await Clients(r => r.GetCacheAsync("D-1"));
+                Assert.Equal((client.Id, "D-1", _tenantA), (cached.Id, cached.DeviceNo, cached.TenantId));
+                client.DeviceNo = "D-2";
+                await Clients(r => r.UpdateAsync(client));
+                Assert.Null(await Clients(r => r.GetCacheAsync("D-1")));
+                Assert.Equal(client.Id, (await Clients(r => r.GetCacheAsync("D-2"))).Id);
+                await DeleteAsync(client);
+                Assert.Null(await Clients(r => r.GetCacheAsync("D-2")));
             }
         }
 

@@ -10,6 +10,7 @@ using Microsoft.Extensions.Internal;
 using Volo.Abp;
 using Volo.Abp.MultiTenancy;
 using Xunit;
+using Zalvotia.Ics.Hydrology.EntityFrameworkCore;
 
 namespace Zalvotia.Ics.Hydrology.Tests
 {
@@ -43,12 +44,14 @@ namespace Zalvotia.Ics.Hydrology.Tests
             File.Delete(DatabasePath);
         }
 
-        /// <summary>Runs a call in a DI scope of its own, as a request of the host would.</summary>
         protected async Task<TResult> InScopeAsync<TService, TResult>(Func<TService, Task<TResult>> call)
         {
             using var scope = Application.ServiceProvider.CreateScope();
             return await call(scope.ServiceProvider.GetRequiredService<TService>());
         }
+
+        protected Task<int> DeleteAsync<TEntity>(TEntity entity) where TEntity : class =>
+            InScopeAsync((IHydrologyDbContext db) => { db.Set<TEntity>().Remove(entity); return db.SaveChangesAsync(); });
 
         protected IDisposable ChangeTenant(Guid? id) => Application.ServiceProvider.GetRequiredService<ICurrentTenant>().Change(id);
     }

@@ -13,7 +13,7 @@ namespace Zalvotia.Ics.Hydrology.Application.LocalEventHandlers
 {
     /// <summary>
     /// Writes every changed alert setting into the distributed cache under its Id, so readers skip
-    /// the database.
+    /// the database, and drops a deleted one.
     /// </summary>
     public class HydrologyAlertSettingLocalEventHandler : ILocalEventHandler<EntityChangedEventData<HydrologyAlertSetting>>, ITransientDependency
     {
@@ -33,6 +33,11 @@ namespace Zalvotia.Ics.Hydrology.Application.LocalEventHandlers
             // so lookups made in any tenant context reach this entry.
             using (_currentTenant.Change(null))
             {
+                if (eventData is EntityDeletedEventData<HydrologyAlertSetting>)
+                {
+                    await _clientCache.RemoveAsync(entity.Id);
+                    return;
+                }
                 // The 3600-day lifetime keeps the entry until the next change overwrites it.
                 await _clientCache.SetAsync(entity.Id, entity, new DistributedCacheEntryOptions { AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(3600) });
             }

@@ -15,24 +15,27 @@ namespace Zalvotia.Ics.Hydrology.Application.LocalEventHandlers
 {
     /// <summary>
     /// Enforces that a device number is bound to one client across all tenants, then caches the
-    /// client under its device number.
+    /// client under its device number, or drops a deleted one.
     /// </summary>
     public class HydrologyClientLocalEventHandler : ILocalEventHandler<EntityChangedEventData<HydrologyClient>>, ITransientDependency
     {
         private readonly ICurrentTenant _currentTenant;
         private readonly IDataFilter _dataFilter;
         private readonly IDistributedCache<HydrologyClient> _clientCache;
+        private readonly IDistributedCache<HydrologyClient, Guid> _clientIdCache;
         private readonly IHydrologyClientRepository _repository;
 
         public HydrologyClientLocalEventHandler(
             ICurrentTenant currentTenant,
             IDistributedCache<HydrologyClient> clientCache, 
+            IDistributedCache<HydrologyClient, Guid> clientIdCache,
             IHydrologyClientRepository repository,
             IDataFilter dataFilter
             )
         {
             _currentTenant = currentTenant;
             _clientCache = clientCache;
+            _clientIdCache = clientIdCache;
             _repository = repository;
             _dataFilter = dataFilter;
         }
@@ -59,7 +62,15 @@ namespace Zalvotia.Ics.Hydrology.Application.LocalEventHandlers
             // null, reads the same key.
             using (_currentTenant.Change(null))
             {
+                // Drops the number that the client was cached under before, kept by its Id.
+                await _clientCache.RemoveAsync((await _clientIdCache.GetAsync(entity.Id))?.DeviceNo ?? entity.DeviceNo);
+                if (eventData is EntityDeletedEventData<HydrologyClient>)
+                {
+                    await _clientIdCache.RemoveAsync(entity.Id);
+                    return;
+                }
                 await _clientCache.SetAsync(entity.DeviceNo, entity, new DistributedCacheEntryOptions { AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(3600) });
+                await _clientIdCache.SetAsync(entity.Id, entity, new DistributedCacheEntryOptions { AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(3600) });
             }
         }
 
