@@ -143,7 +143,6 @@ namespace Volo.Abp.EntityFrameworkCore.Modeling
 
     public static class AbpEntityTypeBuilderExtensions
     {
-        /// <summary>These entities have none of the audit or extra-property members that this maps in ABP.</summary>
         public static void ConfigureByConvention(this EntityTypeBuilder b)
         {
         }

@@ -11,11 +11,11 @@ namespace Zalvotia.Ics.Hydrology.Alerts
 {
     public class HydrologyAlertRecordRepository : EfCoreRepository<IHydrologyDbContext, HydrologyAlertRecord, Guid>, IHydrologyAlertRecordRepository
     {
-        private readonly IDistributedCache<HydrologyAlertRecord> _clientCache;
-        public HydrologyAlertRecordRepository(IDbContextProvider<IHydrologyDbContext> dbContextProvider, IDistributedCache<HydrologyAlertRecord> clientCache)
+        private readonly IDistributedCache<HydrologyAlertRecord> _alertRecordCache;
+        public HydrologyAlertRecordRepository(IDbContextProvider<IHydrologyDbContext> dbContextProvider, IDistributedCache<HydrologyAlertRecord> alertRecordCache)
             : base(dbContextProvider)
         {
-            _clientCache = clientCache;
+            _alertRecordCache = alertRecordCache;
         }
 
 
@@ -26,7 +26,7 @@ namespace Zalvotia.Ics.Hydrology.Alerts
         {
             using (CurrentTenant.Change(null))
             {
-                return await _clientCache.GetAsync(deviceNo);
+                return await _alertRecordCache.GetAsync(deviceNo);
             }
         }
 
@@ -53,7 +53,7 @@ namespace Zalvotia.Ics.Hydrology.Alerts
                         time = entity.MsnInterval3;
                         break;
                 }
-                await _clientCache.SetAsync(deviceNo, entity, new DistributedCacheEntryOptions { AbsoluteExpirationRelativeToNow = TimeSpan.FromMinutes(time) });
+                await _alertRecordCache.SetAsync(deviceNo, entity, new DistributedCacheEntryOptions { AbsoluteExpirationRelativeToNow = TimeSpan.FromMinutes(time) });
             }
         }
 

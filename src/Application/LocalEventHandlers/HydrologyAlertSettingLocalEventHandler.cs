@@ -17,11 +17,11 @@ namespace Zalvotia.Ics.Hydrology.Application.LocalEventHandlers
     /// </summary>
     public class HydrologyAlertSettingLocalEventHandler : ILocalEventHandler<EntityChangedEventData<HydrologyAlertSetting>>, ITransientDependency
     {
-        private readonly IDistributedCache<HydrologyAlertSetting, Guid> _clientCache;
+        private readonly IDistributedCache<HydrologyAlertSetting, Guid> _alertSettingCache;
         private readonly ICurrentTenant _currentTenant;
-        public HydrologyAlertSettingLocalEventHandler(IDistributedCache<HydrologyAlertSetting, Guid> clientCache, ICurrentTenant currentTenant)
+        public HydrologyAlertSettingLocalEventHandler(IDistributedCache<HydrologyAlertSetting, Guid> alertSettingCache, ICurrentTenant currentTenant)
         {
-            _clientCache = clientCache;
+            _alertSettingCache = alertSettingCache;
             _currentTenant = currentTenant;
         }
 
@@ -35,11 +35,11 @@ namespace Zalvotia.Ics.Hydrology.Application.LocalEventHandlers
             {
                 if (eventData is EntityDeletedEventData<HydrologyAlertSetting>)
                 {
-                    await _clientCache.RemoveAsync(entity.Id);
+                    await _alertSettingCache.RemoveAsync(entity.Id);
                     return;
                 }
                 // The 3600-day lifetime keeps the entry until the next change overwrites it.
-                await _clientCache.SetAsync(entity.Id, entity, new DistributedCacheEntryOptions { AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(3600) });
+                await _alertSettingCache.SetAsync(entity.Id, entity, new DistributedCacheEntryOptions { AbsoluteExpirationRelativeToNow = TimeSpan.FromDays(3600) });
             }
         }
 
